@@ -58,7 +58,7 @@ public class ScreenConfigurationComplete : ScreenConfiguresToys
                     mMasterController.m_ConfiguringToyState =
                         MasterController.ConfiguringToyState.ConfiguringExistingToy;
                     if (mMasterController.m_TargetPlatform ==
-                        MasterController.TargetPlatform.iOS)
+                        MasterController.TargetPlatform.IOS)
                     {
                         //If we're coming back from the ManageToys screen, transitioning will reconfigure
                         //the connected toy based on its toy id as we go back to ConnectedToToyIOS. Better

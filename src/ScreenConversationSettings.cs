@@ -120,7 +120,7 @@ public class ScreenConversationSettings : ScreenRequiresNetwork
 					mMasterController.TransitionScreenStates( mScreenState, MasterController.ScreenState.IllustrateAPMode, MasterController.TransitionMode.Normal );	
 				}	else if(mMasterController.m_PreviousScreenState == MasterController.ScreenState.ManageToys) {
 
-					if ( mMasterController.m_TargetPlatform == MasterController.TargetPlatform.iOS )
+					if ( mMasterController.m_TargetPlatform == MasterController.TargetPlatform.IOS )
 					{
 						mMasterController.TransitionScreenStates( mScreenState, MasterController.ScreenState.ConnectToToyIOS, MasterController.TransitionMode.Normal );
 					}

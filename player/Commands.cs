@@ -1,0 +1,110 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The typed commands: wait SECONDS, tap METHOD [WHICH], type NAME TEXT, scroll NAME POSITION,
+/// show; lines starting with # are skipped.
+/// </summary>
+public static class Commands
+{
+	public static void Execute(string line, TextWriter output)
+	{
+		string[] words = line.Trim().Split(' ', 3);
+		string argument = line.Trim().Split(' ', 2).ElementAtOrDefault(1) ?? string.Empty;
+		switch (words[0])
+		{
+			case "":
+				break;
+			case "wait":
+				EngineLoop.Run(float.Parse(argument, CultureInfo.InvariantCulture));
+				break;
+			case "tap":
+				Tap(words[1], argument.Substring(words[1].Length).Trim(), output);
+				break;
+			case "type":
+				InputField field = Find<InputField>(words[1]);
+				if (field == null)
+				{
+					output.WriteLine("type: no active field " + words[1]);
+					break;
+				}
+				field.text = words.ElementAtOrDefault(2) ?? string.Empty;
+				break;
+			case "scroll":
+				ScrollRect scroll = Find<ScrollRect>(words[1]);
+				if (scroll == null)
+				{
+					output.WriteLine("scroll: no active scroll view " + words[1]);
+					break;
+				}
+				scroll.verticalNormalizedPosition = float.Parse(words[2], CultureInfo.InvariantCulture);
+				break;
+			case "show":
+				Show(output);
+				break;
+			default:
+				if (!words[0].StartsWith("#"))
+				{
+					output.WriteLine("unknown command: " + words[0]);
+				}
+				break;
+		}
+	}
+
+	private static T Find<T>(string name)
+	{
+		GameObject go = GameObject.Find(name);
+		return go == null ? default(T) : go.GetComponent<T>();
+	}
+
+	/// <summary>Topmost first: the dialogs and the menu, which are last in drawing order, come before the screens.</summary>
+	private static void Tap(string method, string which, TextWriter output)
+	{
+		MonoBehaviour[] behaviours = GameObject.Find("Canvas").GetComponentsInChildren<MonoBehaviour>().Reverse().ToArray();
+		foreach (MonoBehaviour behaviour in behaviours)
+		{
+			MethodInfo info = behaviour.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public);
+			if (info == null)
+			{
+				continue;
+			}
+			ParameterInfo[] parameters = info.GetParameters();
+			if (parameters.Length == 0 && which.Length > 0 && !behaviour.GetComponentsInChildren<Text>().Any(t => t.text == which || t.text.EndsWith(". " + which)))
+			{
+				continue;
+			}
+			object[] arguments = parameters.Select(p => which.Length > 0 ? Convert.ChangeType(which, p.ParameterType, CultureInfo.InvariantCulture) : p.DefaultValue).ToArray();
+			info.Invoke(behaviour, arguments);
+			return;
+		}
+		output.WriteLine("tap: no active " + method + (which.Length > 0 ? " " + which : string.Empty));
+	}
+
+	private static void Show(TextWriter output)
+	{
+		MasterController master = Find<MasterController>("MasterController");
+		output.WriteLine("screen: " + master.m_CurrentScreenState);
+		Show(GameObject.Find("Canvas").transform, 0, output);
+	}
+
+	private static void Show(Transform transform, int depth, TextWriter output)
+	{
+		if (!transform.gameObject.activeInHierarchy)
+		{
+			return;
+		}
+		Text text = transform.GetComponent<Text>();
+		InputField field = transform.GetComponent<InputField>();
+		string shown = text != null ? text.text : field != null ? field.text : string.Empty;
+		output.WriteLine(new string(' ', depth * 2) + transform.gameObject.name + (shown.Length > 0 ? ": " + shown.Replace("\n", "\\n") : string.Empty));
+		foreach (Transform child in transform)
+		{
+			Show(child, depth + 1, output);
+		}
+	}
+}
