@@ -343,10 +343,12 @@ int AccountCreateToy(char *id, char *nickname)
 	if (!online() || !signedIn() || w.toyCount >= MAX_RECORDS) return end(0, 0);
 	int own = 0;
 	for (int i = 0; i < w.toyCount; i++) own += strcmp(w.toys[i].account, w.signedIn) == 0;
+	char newId[FIELD];
+	newToyId(newId, sizeof newId);
 	Toy *t = &w.toys[w.toyCount++];
 	memset(t, 0, sizeof *t);
 	SET(t->account, w.signedIn);
-	newToyId(t->id, sizeof t->id);
+	SET(t->id, newId);
 	snprintf(t->nickname, sizeof t->nickname, "Doll %d", own + 1);
 	set(id, MAX_STRING, t->id);
 	set(nickname, MAX_STRING, t->nickname);
@@ -469,8 +471,9 @@ int SetAllAccountInformationOnToy(const char *accountStateUUID, const char *id, 
 	Doll *d = connectedDoll();
 	if (!d) return end(0, 0);
 	SET(d->account, accountStateUUID);
-	if (id && id[0]) SET(d->toy, id);
-	else newToyId(d->toy, sizeof d->toy);
+	char newId[FIELD];
+	newToyId(newId, sizeof newId);
+	SET(d->toy, id && id[0] ? id : newId);
 	return end(1, 1);
 }
 
