@@ -55,4 +55,17 @@ public class ScreenWelcome : ScreenBase
 		mMasterController.TransitionScreenStates(mScreenState, MasterController.ScreenState.Highlights,
 		                                         MasterController.TransitionMode.Normal);
 	}
+
+	public void ButtonFactorySetDoll()
+	{
+		if (mScreenSubState != ScreenSubState.Idle)
+		{
+			return;
+		}
+
+		mScreenSubState = ScreenSubState.Transitioning;
+
+		mMasterController.TransitionScreenStates(mScreenState, MasterController.ScreenState.FactorySetDoll,
+		                                         MasterController.TransitionMode.Normal);
+	}
 }
