@@ -299,7 +299,7 @@ namespace UnityEngine
 				bool engine = type.Assembly == typeof(Component).Assembly;
 				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (field.IsNotSerialized || field.IsInitOnly || !(engine || field.IsPublic))
+					if ((field.Attributes & FieldAttributes.NotSerialized) != 0 || field.IsInitOnly || !(engine || field.IsPublic))
 					{
 						continue;
 					}
