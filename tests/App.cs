@@ -21,10 +21,10 @@ public sealed class App : IDisposable
 	[DllImport("libc")]
 	private static extern int setenv(string name, string value, int overwrite);
 
-	/// <summary>Records of the same kind as phone or signedin replace the sample's; others are added.</summary>
+	/// <summary>Records of the kinds phone, signedin and doll replace the sample's; others are added.</summary>
 	public App(params string[] records)
 	{
-		string[] replaced = records.Select(Kind).Where(k => k == "phone" || k == "signedin").ToArray();
+		string[] replaced = records.Select(Kind).Where(k => k == "phone" || k == "signedin" || k == "doll").ToArray();
 		string[] sample = File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "IxvaRo-world.txt"));
 		File.WriteAllLines(WorldPath, sample.Where(line => !replaced.Contains(Kind(line))).Concat(records));
 		setenv("IXVARO_WORLD", WorldPath, 1);
@@ -72,7 +72,7 @@ public sealed class App : IDisposable
 
 	public void Until(MasterController.ScreenState screen)
 	{
-		Until(() => Screen == screen && Master.m_AnimationParameter >= 1f, "screen " + screen);
+		Until(() => Screen == screen && GameObject.FindGameObjectsWithTag("Screen").Length == 1, "screen " + screen);
 	}
 
 	/// <summary>The title of the dialog shown, or null.</summary>
@@ -84,6 +84,12 @@ public sealed class App : IDisposable
 			GameObject two = GameObject.Find("ModalPanel2");
 			return two != null ? two.GetComponent<ModalDialog2>().m_Title.text : one != null ? one.GetComponent<ModalDialog>().m_Title.text : null;
 		}
+	}
+
+	/// <summary>Waits until no progress indicator shows: the screen's work is done.</summary>
+	public void UntilIdle()
+	{
+		Until(() => GameObject.Find("ProgressIndicator") == null, "the progress indicator to hide");
 	}
 
 	public void UntilDialog(string title)
