@@ -203,10 +203,10 @@ public class DollJobs
 		Assert.Contains("\t" + AccountJobs.Email + "\t", app.World("doll")[0]);
 	}
 
-	[Fact]
-	public void SavedWiFiNetworksAreListedRemovedAndKept()
+	/// <summary>Lucy's doll, with the given WiFi slots, gets a new WiFi setting from ManageToys.</summary>
+	internal static App ToWiFiNetworkSetup(params string[] slots)
 	{
-		using App app = ToManageToys(Doll(1, AccountJobs.Email, "toy-1", "-", "-", "HomeNet", "pw1", "CoffeeShop", "pw2"));
+		App app = ToManageToys(Doll(1, AccountJobs.Email, "toy-1", slots));
 		app.Do("tap ButtonChangeWiFiSettings", "tap OnButton1Click");
 		app.Until(State.IllustrateAPMode);
 		app.Do("tap ButtonNext");
@@ -215,6 +215,13 @@ public class DollJobs
 		app.Do("tap OnButtonSelectClick " + DollNetwork);
 		app.Until(State.WiFiNetworkSetup);
 		app.UntilIdle();
+		return app;
+	}
+
+	[Fact]
+	public void SavedWiFiNetworksAreListedRemovedAndKept()
+	{
+		using App app = ToWiFiNetworkSetup("-", "-", "HomeNet", "pw1", "CoffeeShop", "pw2");
 		app.Until(() => app.Find<Text>("macAddressLabel").text.EndsWith("a4:5e:60:c1:22:07"), "the MAC address");
 		Assert.Equal(new[] { "1. HomeNet", "2. CoffeeShop", "3. (tap to configure)" }, Labels<ButtonWiFiSetting>(b => b.m_WiFiName));
 		app.Do("tap ButtonClick (tap to configure)");
@@ -282,20 +289,29 @@ public class DollJobs
 	}
 
 	[Fact]
-	public void ConfigurationCompleteLeadsToTheDollsOrConfiguresAgain()
+	public void ConfigurationCompleteLeadsToTheDolls()
 	{
 		using App app = ToPassword();
 		app.Do("type m_PasswordInput secret-pass", "tap ButtonConnect");
 		app.Until(State.ConfigurationComplete);
 		app.Do("tap ButtonSupportPage");
 		Assert.Contains("OpenURL: https://support.vendor.example", app.Output.ToString());
-		app.Do("tap ButtonConfigureWiFiAgain");
-		app.Until(State.AndroidDetectingToys);
-		Assert.Equal(MasterController.ConfiguringToyState.ConfiguringExistingToy, app.Master.m_ConfiguringToyState);
-		app.Do("tap ButtonCancel");
+		app.Do("tap ButtonBarbieConnected");
 		app.Until(State.ManageToys);
 		app.UntilIdle();
 		Assert.Equal(new[] { "Doll 1" }, Labels<ButtonToy>(b => b.m_Label));
+	}
+
+	[Fact]
+	public void ConfigureAgainRefreshesTheDollsThenLooksForTheDoll()
+	{
+		using App app = ToPassword();
+		app.Do("type m_PasswordInput secret-pass", "tap ButtonConnect");
+		app.Until(State.ConfigurationComplete);
+		app.Do("tap ButtonConfigureWiFiAgain");
+		app.Until(State.AndroidDetectingToys);
+		Assert.Equal(MasterController.ConfiguringToyState.ConfiguringExistingToy, app.Master.m_ConfiguringToyState);
+		Assert.Equal(new[] { "Doll 1" }, MasterController.mToys.Select(t => t.nickname));
 	}
 
 	[Fact]
