@@ -34,10 +34,7 @@ public class AccountJobs
 	[Fact]
 	public void WelcomeLeadsToLoginOrHighlights()
 	{
-		using App app = new App();
-		app.Until(State.IntroVideo);
-		app.Do("tap ButtonGetStarted");
-		app.Until(State.Welcome);
+		using App app = ToWelcome();
 		app.Do("tap ButtonExistingTTUser");
 		app.Until(State.Login);
 		app.Do("tap ButtonCanel");
@@ -58,12 +55,18 @@ public class AccountJobs
 		app.Until(State.Welcome);
 	}
 
-	internal static App ToNewUser(params string[] records)
+	internal static App ToWelcome(params string[] records)
 	{
 		App app = new App(records);
 		app.Until(State.IntroVideo);
 		app.Do("tap ButtonGetStarted");
 		app.Until(State.Welcome);
+		return app;
+	}
+
+	internal static App ToNewUser(params string[] records)
+	{
+		App app = ToWelcome(records);
 		app.Do("tap ButtonNewUser");
 		app.Until(State.Highlights);
 		app.Do("tap ButtonOK");
@@ -124,10 +127,7 @@ public class AccountJobs
 
 	internal static App ToLogin(params string[] records)
 	{
-		App app = new App(records);
-		app.Until(State.IntroVideo);
-		app.Do("tap ButtonGetStarted");
-		app.Until(State.Welcome);
+		App app = ToWelcome(records);
 		app.Do("tap ButtonExistingTTUser");
 		app.Until(State.Login);
 		return app;

@@ -203,15 +203,21 @@ public class DollJobs
 		Assert.Contains("\t" + AccountJobs.Email + "\t", app.World("doll")[0]);
 	}
 
-	/// <summary>Lucy's doll, with the given WiFi slots, gets a new WiFi setting from ManageToys.</summary>
-	internal static App ToWiFiNetworkSetup(params string[] slots)
+	/// <summary>From ManageToys, through the connection mode explanation, to the dolls found.</summary>
+	internal static void ChangeWiFi(App app)
 	{
-		App app = ToManageToys(Doll(1, AccountJobs.Email, "toy-1", slots));
 		app.Do("tap ButtonChangeWiFiSettings", "tap OnButton1Click");
 		app.Until(State.IllustrateAPMode);
 		app.Do("tap ButtonNext");
 		app.Until(State.AndroidDetectingToys);
 		app.UntilIdle();
+	}
+
+	/// <summary>Lucy's doll, with the given WiFi slots, gets a new WiFi setting from ManageToys.</summary>
+	internal static App ToWiFiNetworkSetup(params string[] slots)
+	{
+		App app = ToManageToys(Doll(1, AccountJobs.Email, "toy-1", slots));
+		ChangeWiFi(app);
 		app.Do("tap OnButtonSelectClick " + DollNetwork);
 		app.Until(State.WiFiNetworkSetup);
 		app.UntilIdle();
@@ -317,10 +323,7 @@ public class DollJobs
 	[Fact]
 	public void FactorySetsTheDollAndKeepsTheNewestLogLines()
 	{
-		using App app = new App();
-		app.Until(State.IntroVideo);
-		app.Do("tap ButtonGetStarted");
-		app.Until(State.Welcome);
+		using App app = AccountJobs.ToWelcome();
 		app.Do("tap ButtonFactorySetDoll");
 		app.Until(State.FactorySetDoll);
 		app.Edit("phone\tHomeNet\t-", App.Record("phone", DollNetwork, "HomeNet"));

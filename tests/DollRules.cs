@@ -146,11 +146,7 @@ public class DollRules
 	public void ChangingWiFiOfADollNotInTheAccountSaysSo()
 	{
 		using App app = DollJobs.ToManageToys();
-		app.Do("tap ButtonChangeWiFiSettings", "tap OnButton1Click");
-		app.Until(State.IllustrateAPMode);
-		app.Do("tap ButtonNext");
-		app.Until(State.AndroidDetectingToys);
-		app.UntilIdle();
+		DollJobs.ChangeWiFi(app);
 		app.Do("tap OnButtonSelectClick " + DollJobs.DollNetwork);
 		app.UntilDialog("This Hello Barbie™ is Not in Your Account");
 		app.Do("tap OnButtonClick");
