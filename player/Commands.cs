@@ -79,7 +79,15 @@ public static class Commands
 				continue;
 			}
 			object[] arguments = parameters.Select(p => which.Length > 0 ? Convert.ChangeType(which, p.ParameterType, CultureInfo.InvariantCulture) : p.DefaultValue).ToArray();
-			info.Invoke(behaviour, arguments);
+			try
+			{
+				info.Invoke(behaviour, arguments);
+			}
+			catch (TargetInvocationException e)
+			{
+				// As in Unity, what a button's handler throws is logged and the app goes on.
+				Console.Error.WriteLine("Exception: " + e.InnerException);
+			}
 			return;
 		}
 		output.WriteLine("tap: no active " + method + (which.Length > 0 ? " " + which : string.Empty));

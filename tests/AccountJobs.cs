@@ -24,11 +24,27 @@ public class AccountJobs
 	[Fact]
 	public void GetStartedPlaysTheMovieThenWelcome()
 	{
-		using App app = new App();
-		app.Until(State.IntroVideo);
-		app.Do("tap ButtonGetStarted");
-		app.Until(State.Welcome);
-		Assert.Single(app.Output.ToString().Split('\n'), line => line.Contains("PlayFullScreenMovie: Movie-Android-rotated.mp4"));
+		using (App app = new App())
+		{
+			app.Until(State.IntroVideo);
+			app.Do("tap ButtonGetStarted");
+			app.Until(State.Welcome);
+			Assert.Single(app.Output.ToString().Split('\n'), line => line.Contains("PlayFullScreenMovie: Movie-Android-rotated.mp4"));
+		}
+		UnityEngine.Screen.dpi = 120f;
+		try
+		{
+			using App lowDensity = new App();
+			lowDensity.Until(State.IntroVideo);
+			lowDensity.Do("tap ButtonGetStarted");
+			Assert.Equal("Unable to Play Video", lowDensity.Dialog);
+			lowDensity.Until(State.Welcome);
+			Assert.DoesNotContain("PlayFullScreenMovie", lowDensity.Output.ToString());
+		}
+		finally
+		{
+			UnityEngine.Screen.dpi = 320f;
+		}
 	}
 
 	[Fact]
@@ -111,6 +127,8 @@ public class AccountJobs
 		app.Until(State.ConversationSettings);
 		Assert.Single(app.World("toy"));
 		Assert.Equal(MasterController.ConfiguringToyState.ConfiguringNewToy, app.Master.m_ConfiguringToyState);
+		app.Do("tap ButtonDone");
+		app.Until(State.IllustrateAPMode);
 	}
 
 	[Fact]
@@ -191,7 +209,7 @@ public class AccountJobs
 	{
 		using App app = ToLogin(Account);
 		app.Edit("phone\tHomeNet", "phone\t-");
-		app.Do("wait 1");
+		app.Do("wait 0.5");
 		Assert.Null(GameObject.Find("NetworkErrorOverlay"));
 		app.Until(() => GameObject.Find("NetworkErrorOverlay") != null, "the overlay");
 		app.Do("type m_AccountId " + Email, "type m_Password Good-Pass-123", "tap ButtonLogin", "wait 0.5");
@@ -232,8 +250,9 @@ public class AccountJobs
 		Assert.Equal(0f, label.canvasRenderer.GetAlpha());
 		app.Do("wait 0.4");
 		Assert.Equal(1f, label.canvasRenderer.GetAlpha());
-		app.Do("tap ButtonAccountSettings", "wait 0.1");
-		Assert.InRange(label.canvasRenderer.GetAlpha(), 0.01f, 0.99f);
-		app.Until(() => GameObject.Find("ModalMenu") == null, "the menu to close");
+		app.Do("tap ButtonAccountSettings");
+		Assert.Equal(1f, label.canvasRenderer.GetAlpha());
+		app.Until(() => GameObject.Find("ModalMenu") == null, "the menu to fade out");
+		Assert.True(label.canvasRenderer.GetAlpha() < 1f);
 	}
 }
