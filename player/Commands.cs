@@ -79,15 +79,9 @@ public static class Commands
 				continue;
 			}
 			object[] arguments = parameters.Select(p => which.Length > 0 ? Convert.ChangeType(which, p.ParameterType, CultureInfo.InvariantCulture) : p.DefaultValue).ToArray();
-			try
-			{
-				info.Invoke(behaviour, arguments);
-			}
-			catch (TargetInvocationException e)
-			{
-				// As in Unity, what a button's handler throws is logged and the app goes on.
-				Console.Error.WriteLine("Exception: " + e.InnerException);
-			}
+			// As in Unity, a click is handled within a frame; this one takes no time.
+			EngineLoop.Post(() => info.Invoke(behaviour, arguments));
+			EngineLoop.Frame(0f);
 			return;
 		}
 		output.WriteLine("tap: no active " + method + (which.Length > 0 ? " " + which : string.Empty));

@@ -176,7 +176,9 @@ public class AccountJobs
 		app.Until(State.ManageToys);
 		app.Do("tap DisplayMenu false");
 		Assert.Null(GameObject.Find("m_ButtonSignOut"));
-		app.Do("tap ButtonAccountSettings", "wait 0.5", "tap DisplayMenu true");
+		app.Do("tap ButtonAccountSettings", "wait 0.5");
+		Assert.Null(GameObject.Find("ModalMenu"));
+		app.Do("tap DisplayMenu true");
 		Assert.Contains("OpenURL: https://www.account-portal.example/account/settings/", app.Output.ToString());
 		app.Do("tap ButtonPlayVideo", "wait 0.5");
 		Assert.Contains("PlayFullScreenMovie: Movie-Android-rotated.mp4", app.Output.ToString());
@@ -186,6 +188,7 @@ public class AccountJobs
 		Assert.Null(app.Dialog);
 		app.Do("tap DisplayMenu true", "tap ButtonSignOut", "tap OnButton1Click");
 		app.Until(State.Welcome);
+		Assert.Null(GameObject.Find("ModalMenu"));
 		Assert.Empty(MasterController.mToys);
 		Assert.Equal(new[] { "signedin\t-" }, app.World("signedin"));
 	}
