@@ -15,16 +15,16 @@ public static class Commands
 	public static void Execute(string line, TextWriter output)
 	{
 		string[] words = line.Trim().Split(' ', 3);
-		string argument = line.Trim().Split(' ', 2).ElementAtOrDefault(1) ?? string.Empty;
+		string rest = words.ElementAtOrDefault(2) ?? string.Empty;
 		switch (words[0])
 		{
 			case "":
 				break;
 			case "wait":
-				EngineLoop.Run(float.Parse(argument, CultureInfo.InvariantCulture));
+				EngineLoop.Run(float.Parse(words[1], CultureInfo.InvariantCulture));
 				break;
 			case "tap":
-				Tap(words[1], argument.Substring(words[1].Length).Trim(), output);
+				Tap(words[1], rest, output);
 				break;
 			case "type":
 				InputField field = Find<InputField>(words[1]);
@@ -33,7 +33,7 @@ public static class Commands
 					output.WriteLine("type: no active field " + words[1]);
 					break;
 				}
-				field.text = words.ElementAtOrDefault(2) ?? string.Empty;
+				field.text = rest;
 				break;
 			case "scroll":
 				ScrollRect scroll = Find<ScrollRect>(words[1]);
@@ -42,7 +42,7 @@ public static class Commands
 					output.WriteLine("scroll: no active scroll view " + words[1]);
 					break;
 				}
-				scroll.verticalNormalizedPosition = float.Parse(words[2], CultureInfo.InvariantCulture);
+				scroll.verticalNormalizedPosition = float.Parse(rest, CultureInfo.InvariantCulture);
 				break;
 			case "show":
 				Show(output);

@@ -332,9 +332,9 @@ int AccountHasConfiguredToys(void)
 {
 	begin();
 	int found = 0;
-	for (int i = 0; online() && i < w.toyCount; i++)
+	for (int i = 0; i < w.toyCount; i++)
 		if (w.toys[i].configured && strcmp(w.toys[i].account, w.signedIn) == 0) found = 1;
-	return end(0, found);
+	return end(0, found && online());
 }
 
 int AccountCreateToy(char *id, char *nickname)
@@ -375,7 +375,8 @@ int AccountRemoveToy(const char *id)
 void UpdateToyList(void *obj, AddToyCallback callback)
 {
 	begin();
-	for (int i = 0; online() && i < w.toyCount; i++)
+	int up = online();
+	for (int i = 0; up && i < w.toyCount; i++)
 		if (w.toys[i].configured && strcmp(w.toys[i].account, w.signedIn) == 0) callback(obj, w.toys[i].id, w.toys[i].nickname);
 	end(0, 0);
 }
