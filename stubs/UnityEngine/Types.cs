@@ -27,11 +27,6 @@ namespace UnityEngine
 			t = Math.Clamp(t, 0f, 1f);
 			return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
 		}
-
-		public override string ToString()
-		{
-			return string.Format("({0:F1}, {1:F1})", x, y);
-		}
 	}
 
 	public struct Vector3
