@@ -67,6 +67,14 @@ public class DollJobs
 		return app;
 	}
 
+	internal static App ToComplete()
+	{
+		App app = ToPassword();
+		app.Do("type m_PasswordInput secret-pass", "tap ButtonConnect");
+		app.Until(State.ConfigurationComplete);
+		return app;
+	}
+
 	[Fact]
 	public void ManageDollsListsAddsAndChangesWiFi()
 	{
@@ -297,9 +305,7 @@ public class DollJobs
 	[Fact]
 	public void ConfigurationCompleteLeadsToTheDolls()
 	{
-		using App app = ToPassword();
-		app.Do("type m_PasswordInput secret-pass", "tap ButtonConnect");
-		app.Until(State.ConfigurationComplete);
+		using App app = ToComplete();
 		app.Do("tap ButtonSupportPage");
 		Assert.Contains("OpenURL: https://support.vendor.example", app.Output.ToString());
 		app.Do("tap ButtonBarbieConnected");
@@ -311,9 +317,7 @@ public class DollJobs
 	[Fact]
 	public void ConfigureAgainRefreshesTheDollsThenLooksForTheDoll()
 	{
-		using App app = ToPassword();
-		app.Do("type m_PasswordInput secret-pass", "tap ButtonConnect");
-		app.Until(State.ConfigurationComplete);
+		using App app = ToComplete();
 		app.Do("tap ButtonConfigureWiFiAgain");
 		app.Until(State.AndroidDetectingToys);
 		Assert.Equal(MasterController.ConfiguringToyState.ConfiguringExistingToy, app.Master.m_ConfiguringToyState);
