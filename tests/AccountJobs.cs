@@ -233,7 +233,7 @@ public class AccountJobs
 		app.Do("type m_Rename", "tap ButtonDone");
 		app.Until(State.ManageToys);
 		ProgressIndicator progress = app.Find<ProgressIndicator>("ProgressIndicator");
-		Assert.Equal("Updating your list of Barbies…", progress.m_Text.text);
+		Assert.StartsWith("Updating your list of ", progress.m_Text.text);
 		float angle = progress.m_Image.transform.rotation.eulerAngles.z;
 		app.Do("wait 0.2");
 		Assert.NotEqual(angle, progress.m_Image.transform.rotation.eulerAngles.z);

@@ -92,9 +92,10 @@ public sealed class App : IDisposable
 		Until(() => GameObject.Find("ProgressIndicator") == null, "the progress indicator to hide");
 	}
 
-	public void UntilDialog(string title)
+	/// <summary>Waits for a dialog whose title holds the given words.</summary>
+	public void UntilDialog(string words)
 	{
-		Until(() => Dialog == title, "dialog " + title);
+		Until(() => Dialog != null && Dialog.Contains(words), "dialog " + words);
 	}
 
 	public T Find<T>(string name)

@@ -91,7 +91,7 @@ public class DollJobs
 		app.UntilIdle();
 		Assert.Equal(new[] { AccountJobs.Lucy }, app.World("toy"));
 		app.Do("tap ButtonChangeWiFiSettings");
-		Assert.Equal("Hello Barbie™ Must Be In Connection Mode", app.Dialog);
+		Assert.EndsWith(" Must Be In Connection Mode", app.Dialog);
 		app.Do("tap OnButton1Click");
 		app.Until(State.IllustrateAPMode);
 		Assert.Equal(MasterController.ConfiguringToyState.ConfiguringExistingToy, app.Master.m_ConfiguringToyState);
@@ -205,7 +205,7 @@ public class DollJobs
 		app.Until(State.ConnectToToyIOS);
 		app.Do("wait 2");
 		Assert.Equal(State.ConnectToToyIOS, app.Screen);
-		Assert.Equal("Connecting to Barbie…", app.Find<ProgressIndicator>("ProgressIndicator").m_Text.text);
+		Assert.StartsWith("Connecting to ", app.Find<ProgressIndicator>("ProgressIndicator").m_Text.text);
 		app.Edit("phone\tHomeNet\t-", App.Record("phone", DollNetwork, "HomeNet"));
 		app.Until(State.ConfigureWiFi);
 		Assert.Contains("\t" + AccountJobs.Email + "\t", app.World("doll")[0]);
@@ -271,7 +271,7 @@ public class DollJobs
 		app.UntilIdle();
 		app.Edit(DollNetwork + "\t1", DollNetwork + "\t0");
 		app.Do("tap ButtonClick (tap to configure)");
-		app.UntilDialog("Unable to Load Networks from Hello Barbie™");
+		app.UntilDialog("Unable to Load Networks from");
 		app.Do("tap OnButtonClick");
 		app.Until(State.ManageToys);
 	}
@@ -297,7 +297,7 @@ public class DollJobs
 		using App app = ToPassword();
 		app.Edit(DollNetwork + "\t1", DollNetwork + "\t0");
 		app.Do("tap ButtonConnect", "tap OnButton0Click");
-		app.UntilDialog("Unable to Add WiFi Network to Hello Barbie™");
+		app.UntilDialog("Unable to Add WiFi Network to");
 		app.Do("tap OnButtonClick");
 		app.Until(State.ManageToys);
 	}

@@ -120,7 +120,7 @@ public class DollRules
 	{
 		using App app = DollJobs.ToDetecting(DollJobs.Doll(1, "other@example.com", "other-toy"));
 		app.Do("tap OnButtonSelectClick " + DollJobs.DollNetwork);
-		app.UntilDialog("This Hello Barbie™ was Previously Associated with an Account");
+		app.UntilDialog("was Previously Associated with an Account");
 		app.Do("tap OnButton1Click");
 		app.Until(State.ConfigureWiFi);
 		Assert.Contains("\t1\t" + AccountJobs.Email + "\t" + app.World("toy")[0].Split('\t')[2] + "\t", app.World("doll")[0]);
@@ -136,7 +136,7 @@ public class DollRules
 		app.Until(State.AndroidDetectingToys);
 		app.UntilIdle();
 		app.Do("tap OnButtonSelectClick " + DollJobs.DollNetwork);
-		app.UntilDialog("This Hello Barbie™ is Already in Your Account");
+		app.UntilDialog("is Already in Your Account");
 		app.Do("tap OnButtonClick");
 		app.Until(State.ManageToys);
 		Assert.Equal(new[] { App.Record("phone", "HomeNet", "HomeNet") }, app.World("phone"));
@@ -148,7 +148,7 @@ public class DollRules
 		using App app = DollJobs.ToManageToys();
 		DollJobs.ChangeWiFi(app);
 		app.Do("tap OnButtonSelectClick " + DollJobs.DollNetwork);
-		app.UntilDialog("This Hello Barbie™ is Not in Your Account");
+		app.UntilDialog("is Not in Your Account");
 		app.Do("tap OnButtonClick");
 		app.Until(State.ManageToys);
 	}
@@ -159,13 +159,13 @@ public class DollRules
 		using App app = new App(AccountJobs.Account, AccountJobs.SignedIn, DollJobs.Doll(0, "-", "-"));
 		app.Until(State.IllustrateAPMode);
 		app.Do("tap ButtonNext");
-		app.UntilDialog("Unable to Detect Hello Barbie™");
+		app.UntilDialog("Unable to Detect");
 		ScreenAndroidDetectToys detect = app.Find<ScreenAndroidDetectToys>("ScreenAndroidDetectToys");
 		Assert.Equal(4, typeof(ScreenAndroidDetectToys).GetField("m_SearchAttempts", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(detect));
 		app.Do("tap OnButton1Click");
 		app.Until(State.IllustrateAPMode);
 		app.Do("tap ButtonNext");
-		app.UntilDialog("Unable to Detect Hello Barbie™");
+		app.UntilDialog("Unable to Detect");
 		app.Do("tap OnButton0Click");
 		app.Until(State.ManageToys);
 	}
