@@ -56,7 +56,8 @@ public static class Commands
 		}
 	}
 
-	private static T Find<T>(string name)
+	/// <summary>A component of the active object of that name, or null.</summary>
+	public static T Find<T>(string name)
 	{
 		GameObject go = GameObject.Find(name);
 		return go == null ? default(T) : go.GetComponent<T>();

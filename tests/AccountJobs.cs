@@ -24,11 +24,8 @@ public class AccountJobs
 	[Fact]
 	public void GetStartedPlaysTheMovieThenWelcome()
 	{
-		using (App app = new App())
+		using (App app = ToWelcome())
 		{
-			app.Until(State.IntroVideo);
-			app.Do("tap ButtonGetStarted");
-			app.Until(State.Welcome);
 			Assert.Single(app.Output.ToString().Split('\n'), line => line.Contains("PlayFullScreenMovie: Movie-Android-rotated.mp4"));
 		}
 		UnityEngine.Screen.dpi = 120f;
@@ -238,7 +235,7 @@ public class AccountJobs
 		app.Do("wait 0.2");
 		Assert.NotEqual(angle, progress.m_Image.transform.rotation.eulerAngles.z);
 		app.Edit("phone\t-", "phone\tHomeNet");
-		app.Until(() => GameObject.Find("ProgressIndicator") == null, "the list");
+		app.UntilIdle();
 
 		ButtonFeedback button = app.Find<ButtonFeedback>("buttonToyPrefab(Clone)");
 		button.OnPointerDown(null);

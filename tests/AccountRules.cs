@@ -65,7 +65,7 @@ public class AccountRules
 		string account = App.Record("account", AccountJobs.Email, "Good-Pass-123", consented, 1);
 		using App app = configuredToy ? new App(account, AccountJobs.SignedIn, AccountJobs.Lucy) : new App(account, AccountJobs.SignedIn);
 		app.Until(expected);
-		Assert.Equal(configuredToy ? 1 : consented + 0, app.World("toy").Length);
+		Assert.Equal(configuredToy ? 1 : consented, app.World("toy").Length);
 	}
 
 	[Fact]

@@ -100,8 +100,7 @@ public sealed class App : IDisposable
 
 	public T Find<T>(string name)
 	{
-		GameObject go = GameObject.Find(name);
-		return go == null ? default(T) : go.GetComponent<T>();
+		return Commands.Find<T>(name);
 	}
 
 	public string Show()

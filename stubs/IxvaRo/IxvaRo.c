@@ -225,11 +225,16 @@ static Account *signedIn(void)
 	return w.signedIn[0] ? findAccount(w.signedIn) : NULL;
 }
 
+static int ownToy(const Toy *t)
+{
+	return strcmp(t->account, w.signedIn) == 0;
+}
+
 /* One of the signed-in account's toys. */
 static Toy *findToy(const char *id)
 {
 	for (int i = 0; i < w.toyCount; i++)
-		if (id && strcmp(w.toys[i].id, id) == 0 && strcmp(w.toys[i].account, w.signedIn) == 0) return &w.toys[i];
+		if (id && strcmp(w.toys[i].id, id) == 0 && ownToy(&w.toys[i])) return &w.toys[i];
 	return NULL;
 }
 
@@ -333,7 +338,7 @@ int AccountHasConfiguredToys(void)
 	begin();
 	int found = 0;
 	for (int i = 0; i < w.toyCount; i++)
-		if (w.toys[i].configured && strcmp(w.toys[i].account, w.signedIn) == 0) found = 1;
+		if (w.toys[i].configured && ownToy(&w.toys[i])) found = 1;
 	return end(0, found && online());
 }
 
@@ -342,7 +347,7 @@ int AccountCreateToy(char *id, char *nickname)
 	begin();
 	if (!online() || !signedIn() || w.toyCount >= MAX_RECORDS) return end(0, 0);
 	int own = 0;
-	for (int i = 0; i < w.toyCount; i++) own += strcmp(w.toys[i].account, w.signedIn) == 0;
+	for (int i = 0; i < w.toyCount; i++) own += ownToy(&w.toys[i]);
 	char newId[FIELD];
 	newToyId(newId, sizeof newId);
 	Toy *t = &w.toys[w.toyCount++];
@@ -377,7 +382,7 @@ void UpdateToyList(void *obj, AddToyCallback callback)
 	begin();
 	int up = online();
 	for (int i = 0; up && i < w.toyCount; i++)
-		if (w.toys[i].configured && strcmp(w.toys[i].account, w.signedIn) == 0) callback(obj, w.toys[i].id, w.toys[i].nickname);
+		if (w.toys[i].configured && ownToy(&w.toys[i])) callback(obj, w.toys[i].id, w.toys[i].nickname);
 	end(0, 0);
 }
 

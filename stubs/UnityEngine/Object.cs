@@ -100,8 +100,7 @@ namespace UnityEngine
 
 		public Component AddComponent(Type type)
 		{
-			Component component = (Component)Activator.CreateInstance(type);
-			Attach(component);
+			Component component = AttachNew(type);
 			if (activeInHierarchy && component is MonoBehaviour behaviour)
 			{
 				behaviour.Activate();
@@ -210,7 +209,7 @@ namespace UnityEngine
 			map[this] = clone;
 			foreach (Component component in Components())
 			{
-				map[component] = component is Transform ? clone.transform : clone.AttachCopy(component.GetType());
+				map[component] = component is Transform ? clone.transform : clone.AttachNew(component.GetType());
 			}
 			foreach (Transform child in transform)
 			{
@@ -219,7 +218,8 @@ namespace UnityEngine
 			return clone;
 		}
 
-		private Component AttachCopy(Type type)
+		/// <summary>Adds a new component of the type without waking it.</summary>
+		private Component AttachNew(Type type)
 		{
 			Component component = (Component)Activator.CreateInstance(type);
 			Attach(component);
