@@ -142,6 +142,7 @@ public class ScreenConfigureWiFi : ScreenBase
 		if (!m_WaitingForMacAddress)
 		{
 			m_WaitingForMacAddress = true;
+			macAddress = null;
 			Loom.StartSingleThread(TaskUpdateMacAddressLabel);
 		}
 

@@ -146,6 +146,7 @@ public class ScreenConfigureWiFiPassword : ScreenBase
 		if (!m_WaitingForMacAddress)
 		{
 			m_WaitingForMacAddress = true;
+			macAddress = null;
 			Loom.StartSingleThread(TaskUpdateMacAddressLabel);
 		}
 		

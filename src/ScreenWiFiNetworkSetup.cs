@@ -205,6 +205,7 @@ public class ScreenWiFiNetworkSetup : ScreenBase
 		// finishes. The flag is cleared in SetMacAddressLabel.
 		if (!m_WaitingForMacAddress) {
 			m_WaitingForMacAddress = true;
+			macAddress = null;
 			Loom.StartSingleThread(UpdateMacAddressLabel, System.Threading.ThreadPriority.Normal, true);
 		}
 

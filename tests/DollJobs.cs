@@ -248,10 +248,23 @@ public class DollJobs
 		Assert.Equal("Remove WiFi Network", app.Dialog);
 		app.Do("tap OnButton1Click");
 		Assert.Equal(new[] { Doll(1, AccountJobs.Email, "toy-1", "-", "-", "HomeNet", "pw1") }, app.World("doll"));
+		// The account gets a second doll, listed when ManageToys is entered again.
+		app.Edit(AccountJobs.Lucy, AccountJobs.Lucy + "\n" + App.Record("toy", AccountJobs.Email, "toy-2", 1, "Mia", "-"));
 		app.Do("tap ButtonDone");
 		app.Until(State.ManageToys);
 		Assert.Equal(new[] { Doll(0, AccountJobs.Email, "toy-1", "-", "-", "HomeNet", "pw1") }, app.World("doll"));
 		Assert.Equal(new[] { App.Record("phone", "HomeNet", "HomeNet") }, app.World("phone"));
+		// A second doll in the same run shows its own MAC address, here and on ConfigureWiFi.
+		app.Edit(AccountJobs.Lucy, AccountJobs.Lucy + "\n" + App.Record("doll", "d4:ca:6d:00:00:b2", "Ralvovik_M1A22", 1, AccountJobs.Email, "toy-2", "1.0.3", "2.4.1", "-", "-", "Library", "libpw", "-", "-", "-", "-"));
+		app.UntilIdle();
+		ChangeWiFi(app);
+		app.Do("tap OnButtonSelectClick Ralvovik_M1A22");
+		app.Until(State.WiFiNetworkSetup);
+		app.Until(() => app.Find<Text>("macAddressLabel").text.EndsWith("d4:ca:6d:00:00:b2"), "the second MAC address");
+		app.UntilIdle();
+		app.Do("tap ButtonClick (tap to configure)");
+		app.Until(State.ConfigureWiFi);
+		app.Until(() => app.Find<Text>("macAddressLabel").text.EndsWith("d4:ca:6d:00:00:b2"), "the second MAC address");
 	}
 
 	[Fact]
