@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
@@ -75,11 +76,11 @@ public static class Commands
 				continue;
 			}
 			ParameterInfo[] parameters = info.GetParameters();
-			if (parameters.Length == 0 && which.Length > 0 && !behaviour.GetComponentsInChildren<Text>().Any(t => t.text == which || t.text.EndsWith(". " + which)))
+			if (parameters.All(p => p.ParameterType == typeof(PointerEventData)) && which.Length > 0 && !behaviour.GetComponentsInChildren<Text>().Any(t => t.text == which || t.text.EndsWith(". " + which)))
 			{
 				continue;
 			}
-			object[] arguments = parameters.Select(p => which.Length > 0 ? Convert.ChangeType(which, p.ParameterType, CultureInfo.InvariantCulture) : p.DefaultValue).ToArray();
+			object[] arguments = parameters.Select(p => p.ParameterType == typeof(PointerEventData) ? new PointerEventData() : which.Length > 0 ? Convert.ChangeType(which, p.ParameterType, CultureInfo.InvariantCulture) : p.DefaultValue).ToArray();
 			// As in Unity, a click is handled within a frame; this one takes no time.
 			EngineLoop.Post(() => info.Invoke(behaviour, arguments));
 			EngineLoop.Frame(0f);
@@ -104,7 +105,8 @@ public static class Commands
 		Text text = transform.GetComponent<Text>();
 		InputField field = transform.GetComponent<InputField>();
 		string shown = text != null ? text.text : field != null ? field.text : string.Empty;
-		output.WriteLine(new string(' ', depth * 2) + transform.gameObject.name + (shown.Length > 0 ? ": " + shown.Replace("\n", "\\n") : string.Empty));
+		string scale = transform.localScale.x != 1f ? " (scale " + transform.localScale.x.ToString("0.##", CultureInfo.InvariantCulture) + ")" : string.Empty;
+		output.WriteLine(new string(' ', depth * 2) + transform.gameObject.name + scale + (shown.Length > 0 ? ": " + shown.Replace("\n", "\\n") : string.Empty));
 		foreach (Transform child in transform)
 		{
 			Show(child, depth + 1, output);

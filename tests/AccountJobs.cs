@@ -238,11 +238,9 @@ public class AccountJobs
 		app.UntilIdle();
 
 		ButtonFeedback button = app.Find<ButtonFeedback>("buttonToyPrefab(Clone)");
-		button.OnPointerDown(null);
-		app.Do("wait 0.3");
+		app.Do("tap OnPointerDown Lucy", "wait 0.3");
 		Assert.Equal(0.9f, button.transform.localScale.x, 3);
-		button.OnPointerUp(null);
-		app.Do("wait 0.3");
+		app.Do("tap OnPointerUp Lucy", "wait 0.3");
 		Assert.Equal(1f, button.transform.localScale.x, 3);
 
 		app.Do("tap DisplayMenu true");
