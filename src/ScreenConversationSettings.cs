@@ -293,6 +293,8 @@ public class ScreenConversationSettings : ScreenRequiresNetwork
 		for(int i=0; i<parseOperation1.Length; i++)
 		{
 			string[] parseOperation2 = parseOperation1[i].Split(',');
+			if(parseOperation2.Length < 2)
+				continue;
 			
 			if(parseOperation2[0].Equals("COUNTER_BIRTH_DAY",StringComparison.OrdinalIgnoreCase) )
 			{

@@ -144,6 +144,11 @@ public class DollJobs
 		app.Do("tap OnClick Christmas", "tap OnClick Halloween", "tap ButtonDone");
 		app.Until(State.EditToy);
 		Assert.EndsWith("\t" + Settings("0", "0", "FLAG_HOLIDAY_CHRISTMAS"), app.World("toy")[0]);
+		// An entry without a comma is passed over; the topics after it still show.
+		app.Edit(Settings("0", "0", "FLAG_HOLIDAY_CHRISTMAS"), "X:" + Settings("0", "0", "FLAG_HOLIDAY_DIWALI"));
+		app.Do("tap ButtonConversationSettings");
+		app.Until(State.ConversationSettings);
+		Assert.True(Convo("Diwali").Checked);
 	}
 
 	[Fact]
