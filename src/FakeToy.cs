@@ -22,17 +22,17 @@ public class FakeToy {
         // "3a:07:c1:9e:42:5b".
         for (int i = 0; i < 5; ++i)
         {
-            mMacAddress += hexStrinng [rand.Next (hexStrinng.Length - 1)];
-            mMacAddress += hexStrinng [rand.Next (hexStrinng.Length - 1)];
+            mMacAddress += hexStrinng [rand.Next (hexStrinng.Length)];
+            mMacAddress += hexStrinng [rand.Next (hexStrinng.Length)];
             mMacAddress += ":";
         }
-        mMacAddress += hexStrinng [rand.Next (hexStrinng.Length - 1)];
-        mMacAddress += hexStrinng [rand.Next (hexStrinng.Length - 1)];
+        mMacAddress += hexStrinng [rand.Next (hexStrinng.Length)];
+        mMacAddress += hexStrinng [rand.Next (hexStrinng.Length)];
 
         // The test SSID gets five random characters appended.
         mWiFiAccessPoint.ssid = "Ralvovik_Test";
         for (int i = 0; i < 5; ++i) {
-            mWiFiAccessPoint.ssid += possibleChars [rand.Next (hexStrinng.Length - 1)];
+            mWiFiAccessPoint.ssid += possibleChars [rand.Next (possibleChars.Length)];
 
         }
         // Signal strength ranges from 0 down to -14.

@@ -387,10 +387,8 @@ public class MasterController : MonoBehaviour
 			m_CreatedToy.m_Created = true;
 			m_CreatedToy.m_Verified = false;
 			m_CreatedToy.m_Id = toyId.ToString();
+			mCurrentToy.id = m_CreatedToy.m_Id;
 		}
-		// Runs even on failure, so mCurrentToy.id then takes whatever id the last created toy left
-		// behind.
-		mCurrentToy.id = m_CreatedToy.m_Id;
 		return success;
 	}
 
@@ -516,10 +514,12 @@ public class MasterController : MonoBehaviour
 
 	public bool RefreshToys()
 	{
-		// The handle is passed to native code as the callback context; it is never freed here.
+		// The handle is passed to native code as the callback context; it is freed once the call
+		// has made its callbacks.
 		GCHandle handle = GCHandle.Alloc(this);
 		IntPtr pointer = (IntPtr)handle;
 		IxvaRoLibAPI.UpdateToyList(pointer, new IxvaRoLibAPI.AddToyCallback(AddToy));
+		handle.Free();
 		return true;
 	}
 
@@ -542,6 +542,7 @@ public class MasterController : MonoBehaviour
 		GCHandle handle = GCHandle.Alloc(this);
 		IntPtr pointer = (IntPtr)handle;
 		bool success = IxvaRoLibAPI.SendNetworksWhenConnected(pointer, new IxvaRoLibAPI.AddNetworkCallback(AddWiFiNetwork));
+		handle.Free();
 		return success;
 	}
 
@@ -598,6 +599,7 @@ public class MasterController : MonoBehaviour
 		GCHandle handle = GCHandle.Alloc(this);
 		IntPtr pointer = (IntPtr)handle;
 		bool success = IxvaRoLibAPI.SendWiFiSettingsWhenConnected(pointer, new IxvaRoLibAPI.AddWiFiSettingsCallback(AddWiFiSetting));
+		handle.Free();
 		return success;
 	}
 

@@ -162,7 +162,7 @@ public class ScreenAndroidDetectToys : ScreenBase
                     m_IdentifiedConnectedToyCounter = 0;
                     m_ThreadIdentifiedConnectedToy =
                         Loom.StartSingleThread(TaskCheckToyForAccoutInfo,
-                        ThreadPriority.Normal, true);
+                        System.Threading.ThreadPriority.Normal, true);
                 }
                 else
                 {
@@ -286,7 +286,7 @@ public class ScreenAndroidDetectToys : ScreenBase
                 // WaitingForWiFiSettings.
                 m_ThreadCheckToyForWiFiSettings =
                     Loom.StartSingleThread(TaskCheckToyForWiFiSettings,
-                    ThreadPriority.Normal, true);
+                    System.Threading.ThreadPriority.Normal, true);
                 break;
             case ScreenSubState.WaitingForWiFiSettings:
                 if (m_WiFiSettingsFoundOnConnectedToy)
@@ -420,10 +420,10 @@ public class ScreenAndroidDetectToys : ScreenBase
             StringBuilder sbAccountId = new StringBuilder(IxvaRoLibAPI.GetMaxStringLength());
             StringBuilder sbUUID = new StringBuilder(IxvaRoLibAPI.GetMaxStringLength());
 
-            m_IdentifiedConnectedToy =
+            bool identified =
                 IxvaRoLibAPI.GetAccountInformationOnToy(sbAccountId, sbUUID);
 
-            if (m_IdentifiedConnectedToy == true)
+            if (identified == true)
             {
                 //We were able to register the toy, so store the relevant account info
                 MasterController.mConnectedToy.id = sbUUID.ToString();
@@ -431,6 +431,8 @@ public class ScreenAndroidDetectToys : ScreenBase
                 // After a success the counter still ends at 1 (reset, then incremented), which
                 // stays below the max, so Update sees the success flag rather than a timeout.
                 m_IdentifiedConnectedToyCounter = 0;
+                // Set only once the ids are stored, since Update reads them as soon as it sees the flag.
+                m_IdentifiedConnectedToy = true;
             }
             m_IdentifiedConnectedToyCounter++;
 
@@ -445,7 +447,11 @@ public class ScreenAndroidDetectToys : ScreenBase
         {
             m_WiFiSettingsFoundOnConnectedToy =
                 mMasterController.RefreshWiFiSettings();
-            m_WiFiSettingsFoundOnConnectedToyCounter++;
+            // Only a failed try counts, so Update can't take a late success for the last failure.
+            if (m_WiFiSettingsFoundOnConnectedToy == false)
+            {
+                m_WiFiSettingsFoundOnConnectedToyCounter++;
+            }
             //long polling request, don't need to pound these so often
             Loom.WaitForSeconds(0.1f);
         }
@@ -466,7 +472,11 @@ public class ScreenAndroidDetectToys : ScreenBase
             //Set the info on the toy
             m_SetInfoOnToyOK = mMasterController.SetAccountInformationOnToy(mMasterController.CreatedToy.m_Id);       
             //If the result is false, loop around again until we time out
-            m_SetInfoOnToyCounter++;
+            // Only a failed try counts, so Update can't take a late success for the last failure.
+            if (m_SetInfoOnToyOK == false)
+            {
+                m_SetInfoOnToyCounter++;
+            }
             //long polling request, don't need to pound these so often
             Loom.WaitForSeconds(0.1f);
         }
@@ -540,7 +550,7 @@ public class ScreenAndroidDetectToys : ScreenBase
 
         m_ThreadSetInfoOnToy =
             Loom.StartSingleThread(TaskSetInfoOnToy,
-            ThreadPriority.Normal, true);  
+            System.Threading.ThreadPriority.Normal, true);  
     }
 
 }

@@ -124,7 +124,7 @@ public class ScreenCheckEmailAwaitConsent : ScreenRequiresNetwork
             m_CheckConsentVerified = false;
             m_ShouldCheckConsent = true;
             // Thread runs until consent is seen or OnExitScreenState clears m_ShouldCheckConsent.
-            Loom.StartSingleThread(TaskCheckConsent, ThreadPriority.Normal, true);
+            Loom.StartSingleThread(TaskCheckConsent, System.Threading.ThreadPriority.Normal, true);
         }
     }
 

@@ -41,7 +41,7 @@ public class ScreenConfigurationComplete : ScreenConfiguresToys
                     m_CheckForToysCounter = 0;
                     m_ThreadCheckForToys =
                         Loom.StartSingleThread(TaskCheckForToys,
-                        ThreadPriority.Normal, true);
+                        System.Threading.ThreadPriority.Normal, true);
                 }
                 break;
             case ScreenSubState.WaitingForToyListUpdate:
@@ -128,7 +128,7 @@ public class ScreenConfigurationComplete : ScreenConfiguresToys
         m_ResolveCreatedToyOK = false;
         m_ThreadResolveCreatedToy =
             Loom.StartSingleThread(TaskResolveCreatedToy,
-            ThreadPriority.Normal, true);
+            System.Threading.ThreadPriority.Normal, true);
     }
 
     private void DialogButtonOK()

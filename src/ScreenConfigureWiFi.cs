@@ -27,7 +27,7 @@ public class ScreenConfigureWiFi : ScreenBase
 	Thread m_ThreadGetWiFiNetworks;
 	// Telling if the Wifi List has been queried
 	bool m_GetWiFiNetworksFound;
-	// number of time the app try to get the WiFi list
+	// number of time the app failed to get the WiFi list
 	uint m_GetWiFiNetworksCounter;
 	// Number maximum of trial for each come
 	uint m_GetMacAddressMaxTry = 3;
@@ -232,7 +232,11 @@ public class ScreenConfigureWiFi : ScreenBase
 		while (!m_GetWiFiNetworksFound && (mScreenSubState == ScreenSubState.WaitingForWiFiNetworks) && (m_GetWiFiNetworksCounter < m_GetWiFiNetworksMaxTry))
 		{
 			m_GetWiFiNetworksFound = mMasterController.RefreshWiFiNetworksFromToy();
-			m_GetWiFiNetworksCounter++;
+			// Only a failed try counts, so Update can't take a late success for the last failure.
+			if (!m_GetWiFiNetworksFound)
+			{
+				m_GetWiFiNetworksCounter++;
+			}
 			Loom.WaitForSeconds(0.1f);
 		}
 	}

@@ -24,7 +24,7 @@ public class ScreenConfigureWiFiPassword : ScreenBase
 	Thread m_ThreadAddWiFiSetting;
 	// Telling if the WiFi setting has been added
 	bool m_AddWiFiSettingOK;
-	// number of time the app try to add the WiFi setting
+	// number of time the app failed to add the WiFi setting
 	uint m_AddWiFiSettingCounter;
 	// available wifi setting storage
 	uint m_AvailableWiFiSlot;
@@ -281,7 +281,11 @@ public class ScreenConfigureWiFiPassword : ScreenBase
 				m_AvailableWiFiSlot, 
 				m_WiFiSettingToAdd.ssid, 
 				m_WiFiSettingToAdd.password);
-			m_AddWiFiSettingCounter++;
+			// Only a failed try counts, so Update can't take a late success for the last failure.
+			if (!m_AddWiFiSettingOK)
+			{
+				m_AddWiFiSettingCounter++;
+			}
 			Loom.WaitForSeconds(0.1f);
 		}
 	}

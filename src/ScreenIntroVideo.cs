@@ -35,12 +35,13 @@ public class ScreenIntroVideo : ScreenBase {
 	}
 	
 	public void ButtonGetStarted() {
-		// Only Idle starts playback, though this screen never sets Transitioning until the
-		// coroutine reaches its end.
+		// Only Idle starts playback; leaving Idle here ignores a second tap before the coroutine
+		// ends.
 		if (mScreenSubState != ScreenSubState.Idle) {
 			return;
 		}
 
+		mScreenSubState = ScreenSubState.Transitioning;
 		StartCoroutine (PlayVideo ());
 	}
 

@@ -243,13 +243,15 @@ public class ScreenManageToys : ScreenConfiguresToys {
 			Loom.WaitForSeconds(0.1f);
 		}
 		
-		// After three failures it returns to Idle and hides the progress indicator; success is
-		// handled by Update.
-		if (m_CreateNewToyCounter >= m_CreateNewToyMaxTry) {
-			mScreenSubState = ScreenSubState.Idle;
-			
-			mMasterController.m_ProgressIndicator.m_Text.text = string.Empty;
-			mMasterController.m_ProgressIndicator.gameObject.SetActive (false);
+		// After three failures it returns to Idle and hides the progress indicator on the main
+		// thread; success is handled by Update.
+		if (!m_CreateNewToyOK && m_CreateNewToyCounter >= m_CreateNewToyMaxTry) {
+			Loom.DispatchToMainThread( () => {
+				mScreenSubState = ScreenSubState.Idle;
+				
+				mMasterController.m_ProgressIndicator.m_Text.text = string.Empty;
+				mMasterController.m_ProgressIndicator.gameObject.SetActive (false);
+			} );
 		}
 	}
 

@@ -44,12 +44,12 @@ public class ScreenSplash : ScreenRequiresNetwork
 			if (IxvaRoLibAPI.IsLoggedIn()) // token exists in case of crash and restart [checked now]
 			{
 				// The consent call comes before the second connectivity check. If connectivity is
-				// lost at that point, mNeedsTransition is already false and this entry makes no
-				// transition.
+				// lost at that point, the routing is tried again once it returns.
 				bool consent = IxvaRoLibAPI.CurrentAccountConsented();
 				
 				// Some behavior requires internet connectivity, we need to check before proceeding, and modal dialog is displayed above in base.
 				if (!hasConnectivity()) {
+					mNeedsTransition = true;
 					return;
 				}
 				
