@@ -372,7 +372,7 @@ public class ScreenAndroidDetectToys : ScreenBase
         mMasterController.SortAndroidWifiNetworks(); //sorting by signal strength
         foreach (MasterController.WiFiNetwork network in MasterController.mNetworksAndroid)
         {
-            GameObject button = (GameObject)Instantiate(buttonWiFiNetworkPrefab);
+            GameObject button = Instantiate(buttonWiFiNetworkPrefab);
             ButtonWiFiNetwork wifiButton = button.GetComponent<ButtonWiFiNetwork>();
             wifiButton.Initialize(network);
             wifiButton.selectWiFiNetworkDelegate = DelegateBarbieChosen;

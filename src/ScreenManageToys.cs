@@ -162,7 +162,7 @@ public class ScreenManageToys : ScreenConfiguresToys {
 		foreach (MasterController.Toy toy in MasterController.mToys) {
 			// Buttons are kept in mButtonList so ClearAllToyButtons can destroy them on the next
 			// refresh.
-			GameObject button = Instantiate (buttonToyPrefab) as GameObject;
+			GameObject button = Instantiate (buttonToyPrefab);
 			ButtonToy newButton = button.GetComponent<ButtonToy>();
 			newButton.Initialize(toy);
 			newButton.selectToy = ButtonToySelected;

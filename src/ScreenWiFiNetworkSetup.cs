@@ -239,7 +239,7 @@ public class ScreenWiFiNetworkSetup : ScreenBase
 		{
 			MasterController.WiFiSetting wifiSetting = MasterController.mWiFiSettings[i];
 
-			GameObject wiFiSettingsButton = GameObject.Instantiate(buttonWiFiSettingPrefab) as GameObject;
+			GameObject wiFiSettingsButton = GameObject.Instantiate(buttonWiFiSettingPrefab);
 			
 			ButtonWiFiSetting buttonWiFiSetting = wiFiSettingsButton.GetComponent<ButtonWiFiSetting>();
 			int buttonIndex = i + 1;
@@ -262,7 +262,7 @@ public class ScreenWiFiNetworkSetup : ScreenBase
 		// Fill remaining buttons, if any, with buttons offering adding new WiFi network
 		for (int i = MasterController.mWiFiSettings.Count; i < 3; i++)
 		{
-			GameObject wiFiSettingsButton = GameObject.Instantiate(buttonWiFiSettingPrefab) as GameObject;
+			GameObject wiFiSettingsButton = GameObject.Instantiate(buttonWiFiSettingPrefab);
 			
 			ButtonWiFiSetting buttonWiFiSetting = wiFiSettingsButton.GetComponent<ButtonWiFiSetting>();
 			int buttonIndex = i + 1;
