@@ -276,7 +276,7 @@ public class ScreenAndroidDetectToys : ScreenBase
                 MasterController.mWiFiSettings.Clear();
                 // Marks all four WiFi slot ids as free before the refresh fills in what the toy
                 // reports.
-                for (int ii = 0; ii < 4; ii++)
+                for (int ii = 0; ii < MasterController.mMaxWiFiSettings; ii++)
                 {
                     MasterController.mWiFiIdAvailable[ii] = true;
                 }
@@ -464,7 +464,7 @@ public class ScreenAndroidDetectToys : ScreenBase
         while (m_SetInfoOnToyOK == false && mScreenSubState == ScreenSubState.SetInfoOnToy && m_SetInfoOnToyCounter < m_SetInfoOnToyMaxTry)
         {
             //Clear the WiFi settings stored on the toy before setting the account info
-            for (uint ii = 1; ii < 4; ii++)
+            for (uint ii = 1; ii < MasterController.mMaxWiFiSettings; ii++)
             {
                 IxvaRoLibAPI.RemoveWifiSetting(ii);
             }

@@ -240,7 +240,7 @@ public class ScreenConfigureWiFiPassword : ScreenBase
 		// uint.MaxValue means no free slot was found.
 		m_AvailableWiFiSlot = uint.MaxValue;
 		// Only slots 1 to 3 are searched; slot 0 is never used for a new setting.
-		for (uint i = 1; i < 4; i++)
+		for (uint i = 1; i < MasterController.mMaxWiFiSettings; i++)
 		{
 			if (MasterController.mWiFiIdAvailable[i])
 			{

@@ -142,7 +142,7 @@ public class ScreenConnectToToyIOS : ScreenBase
 			// clears any previous lingering wifi settings
 			MasterController.mWiFiSettings.Clear();
 			// Wifi ID is now considered available (the toy may have resended it empty)
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < MasterController.mMaxWiFiSettings; i++)
 			{
 				MasterController.mWiFiIdAvailable[i] = true;
 			}
@@ -204,7 +204,7 @@ public class ScreenConnectToToyIOS : ScreenBase
 		if (setAccountInformationOnToy)
 		{
 			// If adding to account was successful, remove any prior wifi settings.
-			for (uint i = 1; i < 4; i++)
+			for (uint i = 1; i < MasterController.mMaxWiFiSettings; i++)
 			{
 				bool status = IxvaRoLibAPI.RemoveWifiSetting(i);
 			}

@@ -141,7 +141,7 @@ public class ScreenFactorySetDoll : ScreenBase
 			MasterController.mWiFiSettings.Clear();
 			
 			//mark all the toy "slots" as available.  This is connected to the view buttons.
-			for(var resetNumSlots = 0; resetNumSlots < 4; resetNumSlots++)
+			for(var resetNumSlots = 0; resetNumSlots < MasterController.mMaxWiFiSettings; resetNumSlots++)
 			{
 				MasterController.mWiFiIdAvailable[resetNumSlots] = true;
 			}
@@ -174,7 +174,7 @@ public class ScreenFactorySetDoll : ScreenBase
 			//associate the wifi
 			uint slotToStoreInto = UInt32.MaxValue;
 			// Slot 0 is never chosen; only slots 1 to 3 are tried, in order.
-			for(uint x=1; x < 4; x++)
+			for(uint x=1; x < MasterController.mMaxWiFiSettings; x++)
 			{
 				if(MasterController.mWiFiIdAvailable[x])
 				{
@@ -285,7 +285,7 @@ public class ScreenFactorySetDoll : ScreenBase
 		MasterController.mWiFiSettings.Clear();
 		
 		//mark all the toy "slots" as available.  This is connected to the view buttons.
-		for(var resetNumSlots = 0; resetNumSlots < 4; resetNumSlots++)
+		for(var resetNumSlots = 0; resetNumSlots < MasterController.mMaxWiFiSettings; resetNumSlots++)
 		{
 			MasterController.mWiFiIdAvailable[resetNumSlots] = true;
 		}

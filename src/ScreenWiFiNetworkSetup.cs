@@ -217,7 +217,7 @@ public class ScreenWiFiNetworkSetup : ScreenBase
 		mWiFiSettingsFound = false;
 		MasterController.mWiFiSettings.Clear();
 		// Marks four network id slots as free again before the settings are re-read.
-		for (int i=0; i<4; i++) {
+		for (int i=0; i<MasterController.mMaxWiFiSettings; i++) {
 			MasterController.mWiFiIdAvailable[i] = true;
 		}
 		mMasterController.m_ProgressIndicator.m_Text.text = "Reading Barbie's WiFi settings ...";
