@@ -14,7 +14,7 @@ public class FakeToy {
     public FakeToy ()
     {
         string possibleChars = "Q1W2E3R4A5S6D7F8Z9X0CVYUIOVBNMJKLODFGH";
-        string hexStrinng = "0123456789abcdef";
+        string hexString = "0123456789abcdef";
 
         System.Random rand = new System.Random ();
         mMacAddress = string.Empty;
@@ -22,12 +22,12 @@ public class FakeToy {
         // "3a:07:c1:9e:42:5b".
         for (int i = 0; i < 5; ++i)
         {
-            mMacAddress += hexStrinng [rand.Next (hexStrinng.Length)];
-            mMacAddress += hexStrinng [rand.Next (hexStrinng.Length)];
+            mMacAddress += hexString [rand.Next (hexString.Length)];
+            mMacAddress += hexString [rand.Next (hexString.Length)];
             mMacAddress += ":";
         }
-        mMacAddress += hexStrinng [rand.Next (hexStrinng.Length)];
-        mMacAddress += hexStrinng [rand.Next (hexStrinng.Length)];
+        mMacAddress += hexString [rand.Next (hexString.Length)];
+        mMacAddress += hexString [rand.Next (hexString.Length)];
 
         // The test SSID gets five random characters appended.
         mWiFiAccessPoint.ssid = "Ralvovik_Test";

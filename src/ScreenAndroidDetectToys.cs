@@ -161,7 +161,7 @@ public class ScreenAndroidDetectToys : ScreenBase
                     m_IdentifiedConnectedToy = false;
                     m_IdentifiedConnectedToyCounter = 0;
                     m_ThreadIdentifiedConnectedToy =
-                        Loom.StartSingleThread(TaskCheckToyForAccoutInfo,
+                        Loom.StartSingleThread(TaskCheckToyForAccountInfo,
                         System.Threading.ThreadPriority.Normal, true);
                 }
                 else
@@ -410,7 +410,7 @@ public class ScreenAndroidDetectToys : ScreenBase
         }
     }
 
-    private void TaskCheckToyForAccoutInfo()
+    private void TaskCheckToyForAccountInfo()
     {
         // Exits on success, once the screen leaves this state, or after 10 attempts; the counter
         // is shared with Update, which checks it against the same limit.

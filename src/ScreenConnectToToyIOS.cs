@@ -54,7 +54,7 @@ public class ScreenConnectToToyIOS : ScreenBase
 			// Set before the worker starts, because the worker polls only while in
 			// WaitingForConnectionToToy.
 			mScreenSubState = ScreenSubState.WaitingForConnectionToToy;
-			secondaryThread = Loom.StartSingleThread(TaskCheckToyForAccoutInfo);
+			secondaryThread = Loom.StartSingleThread(TaskCheckToyForAccountInfo);
 			break;
 
 		case ScreenSubState.WaitingForConnectionToToy:
@@ -224,7 +224,7 @@ public class ScreenConnectToToyIOS : ScreenBase
 	}
 	
 	// MARK: Thread methods
-	void TaskCheckToyForAccoutInfo()
+	void TaskCheckToyForAccountInfo()
 	{
 		// Has no try limit: polls every 0.1 s until the toy answers or the sub-state changes, such
 		// as on Cancel.

@@ -286,49 +286,49 @@ public class ScreenConversationSettings : ScreenRequiresNetwork
 	//parse the settings returned from the doll
 	void ParseConversationSettings(string conversationSettings)
 	{
-		string[] parseOperation1 = conversationSettings.Split(':');
-		if(parseOperation1 == null)
+		string[] entries = conversationSettings.Split(':');
+		if(entries == null)
 			return;
 		
-		for(int i=0; i<parseOperation1.Length; i++)
+		for(int i=0; i<entries.Length; i++)
 		{
-			string[] parseOperation2 = parseOperation1[i].Split(',');
-			if(parseOperation2.Length < 2)
+			string[] keyValue = entries[i].Split(',');
+			if(keyValue.Length < 2)
 				continue;
 			
-			if(parseOperation2[0].Equals("COUNTER_BIRTH_DAY",StringComparison.OrdinalIgnoreCase) )
+			if(keyValue[0].Equals("COUNTER_BIRTH_DAY",StringComparison.OrdinalIgnoreCase) )
 			{
-				if(parseOperation2[1].Length==0 || parseOperation2[1].Equals("0",StringComparison.OrdinalIgnoreCase))
+				if(keyValue[1].Length==0 || keyValue[1].Equals("0",StringComparison.OrdinalIgnoreCase))
 				{
 					mMasterController.m_BirthdaySettings.m_Day = "0";
 					mMasterController.m_BirthdaySettings.m_TalkAboutBirthday = false;
 				}else{
-					mMasterController.m_BirthdaySettings.m_Day = parseOperation2[1];
+					mMasterController.m_BirthdaySettings.m_Day = keyValue[1];
 					mMasterController.m_BirthdaySettings.m_TalkAboutBirthday = true;
 				}
 				
 				m_Buttons["BIRTHDAY"].Checked = mMasterController.m_BirthdaySettings.m_TalkAboutBirthday;
 				ApplyBirthdaySettings(m_Buttons["BIRTHDAY"]);
 			}
-			else if(parseOperation2[0].Equals("LABEL_BIRTH_MONTH",StringComparison.OrdinalIgnoreCase))
+			else if(keyValue[0].Equals("LABEL_BIRTH_MONTH",StringComparison.OrdinalIgnoreCase))
 			{
-				if(parseOperation2[1].Length==0 || parseOperation2[1].Equals("0",StringComparison.OrdinalIgnoreCase))
+				if(keyValue[1].Length==0 || keyValue[1].Equals("0",StringComparison.OrdinalIgnoreCase))
 				{
 					mMasterController.m_BirthdaySettings.m_Month = "0";
 					mMasterController.m_BirthdaySettings.m_TalkAboutBirthday = false;
 				}else{
-					mMasterController.m_BirthdaySettings.m_Month = parseOperation2[1];
+					mMasterController.m_BirthdaySettings.m_Month = keyValue[1];
 					mMasterController.m_BirthdaySettings.m_TalkAboutBirthday = true;
 				}
 				
 				// The birthday checkbox follows the month alone, so a later day field of 0 can
 				// still clear the flag set by a nonzero month.
-				m_Buttons["BIRTHDAY"].Checked = parseOperation2[1].Equals("0",StringComparison.OrdinalIgnoreCase)==false;
+				m_Buttons["BIRTHDAY"].Checked = keyValue[1].Equals("0",StringComparison.OrdinalIgnoreCase)==false;
 				ApplyBirthdaySettings(m_Buttons["BIRTHDAY"]);
 			}
-			else if(parseOperation2[1].Equals("1",StringComparison.OrdinalIgnoreCase))
+			else if(keyValue[1].Equals("1",StringComparison.OrdinalIgnoreCase))
 			{
-				m_Buttons[parseOperation2[0]].Checked = true;
+				m_Buttons[keyValue[0]].Checked = true;
 			}
 		}
 	}

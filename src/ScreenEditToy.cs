@@ -59,9 +59,9 @@ public class ScreenEditToy : ScreenRequiresNetwork
 		mScreenSubState = ScreenSubState.Idle;
 
 		// The removal runs only after the dialog closes and the sub-state returns to Idle.
-		bool r = IxvaRoLibAPI.AccountRemoveToy(MasterController.mCurrentToy.id);
+		bool removed = IxvaRoLibAPI.AccountRemoveToy(MasterController.mCurrentToy.id);
 		
-		if(!r){
+		if(!removed){
 			mMasterController.DisplayDialog("Unable To Remove Hello Ralvovik™","Please make sure you are connected to the internet.","OK",DialogButtonOK);			
 		}else{
 			//reset the toy data on success
@@ -113,9 +113,9 @@ public class ScreenEditToy : ScreenRequiresNetwork
 			return;
 		}
 		
-		bool r = IxvaRoLibAPI.AccountRenameToy(MasterController.mCurrentToy.id,dollName);
+		bool renamed = IxvaRoLibAPI.AccountRenameToy(MasterController.mCurrentToy.id,dollName);
 		
-		if(!r){
+		if(!renamed){
 			mMasterController.DisplayDialog("Failed to rename Doll!","Make sure you are connected to the internet.","Ok",DialogButtonOKManageToys);			
 			return;
 		}else{

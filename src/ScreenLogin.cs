@@ -100,9 +100,9 @@ public class ScreenLogin : ScreenRequiresNetwork {
 					// With no dolls, one is created right away; if that fails the configuring
 					// state is reset before going to ManageToys.
 					mMasterController.m_ConfiguringToyState = MasterController.ConfiguringToyState.ConfiguringNewToy;
-					bool b = mMasterController.AccountCreateToy();
+					bool created = mMasterController.AccountCreateToy();
 					
-					if (b) {
+					if (created) {
 						mMasterController.TransitionScreenStates (mScreenState, MasterController.ScreenState.ConversationSettings, MasterController.TransitionMode.Normal);
 					}else {
 						mMasterController.m_ConfiguringToyState = MasterController.ConfiguringToyState.NotConfiguringAToy;

@@ -265,24 +265,24 @@ public class ScreenNewUser : ScreenRequiresNetwork {
             return s.Length;
         }
 
-        int[,] v0 = new int[s.Length + 1, t.Length + 1];
+        int[,] distances = new int[s.Length + 1, t.Length + 1];
 
         for (int i = 0; i <= s.Length; i++) {
-            v0[i,0] = i;
+            distances[i,0] = i;
         }
         for (int j = 0; j <= t.Length; j++) {
-            v0[0,j] = j;
+            distances[0,j] = j;
         }
         for (int i = 1; i <= s.Length; i++) {
             for (int j = 1; j <= t.Length; j++) {
                 int cost = (s[i - 1] == t[j - 1]) ? 0 : 1;
                 // Takes the cheapest of deleting from s, inserting from t, or a match or
                 // substitution on the diagonal.
-                v0[i,j]  = Math.Min(Math.Min(v0[i - 1,j] + 1, v0[i,j - 1] + 1), v0[i - 1,j - 1] + cost);
+                distances[i,j]  = Math.Min(Math.Min(distances[i - 1,j] + 1, distances[i,j - 1] + 1), distances[i - 1,j - 1] + cost);
             }
         }
 
-        return v0[s.Length,t.Length];
+        return distances[s.Length,t.Length];
     }
 
 }

@@ -213,7 +213,7 @@ public class ScreenSetBirthday : ScreenRequiresNetwork
 	private SelectorResult GetSelectorResult(ScrollRect scrollRect, int numSelectorItems)
 	{
 		// Set defaults
-		SelectorResult selectedMonth = new SelectorResult(-1, true);
+		SelectorResult result = new SelectorResult(-1, true);
 		
 		// Gotta check for touchiness.
 		bool touch = false;
@@ -232,18 +232,18 @@ public class ScreenSetBirthday : ScreenRequiresNetwork
 		float verticalSpeed = velocity.y;
 		
 		// Determine the nearest selectable entry.
-		int nonZeroForCreditEntries = numSelectorItems - 2;
+		int realEntryCount = numSelectorItems - 2;
 		// Math.Round uses banker's rounding, so a position exactly halfway between two entries
 		// goes to the even index.
-		int tempIndex = (int)System.Math.Round(position * (nonZeroForCreditEntries - 1));
+		int nearestEntry = (int)System.Math.Round(position * (realEntryCount - 1));
 		
-		float midPosition = (float)tempIndex / (float)(nonZeroForCreditEntries - 1);
-		selectedMonth.m_ItemIndex  = tempIndex + 1;
+		float midPosition = (float)nearestEntry / (float)(realEntryCount - 1);
+		result.m_ItemIndex  = nearestEntry + 1;
 		
-		if (selectedMonth.m_ItemIndex < 1)
-			selectedMonth.m_ItemIndex = 1;
-		if (selectedMonth.m_ItemIndex > nonZeroForCreditEntries)
-			selectedMonth.m_ItemIndex = nonZeroForCreditEntries;
+		if (result.m_ItemIndex < 1)
+			result.m_ItemIndex = 1;
+		if (result.m_ItemIndex > realEntryCount)
+			result.m_ItemIndex = realEntryCount;
 		
 		if (touch == false)
 		{
@@ -261,8 +261,8 @@ public class ScreenSetBirthday : ScreenRequiresNetwork
 			scrollRect.velocity = new Vector2(0, verticalSpeed);
 		}
 		
-		selectedMonth.m_IsMoving = (System.Math.Abs(verticalSpeed) < m_SpeedSnapThreshold);
-		return selectedMonth;
+		result.m_IsMoving = (System.Math.Abs(verticalSpeed) < m_SpeedSnapThreshold);
+		return result;
 	}
 
 	public void ButtonDone()
