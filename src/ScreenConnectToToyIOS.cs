@@ -206,7 +206,7 @@ public class ScreenConnectToToyIOS : ScreenBase
 			// If adding to account was successful, remove any prior wifi settings.
 			for (uint i = 1; i < MasterController.mMaxWiFiSettings; i++)
 			{
-				bool status = IxvaRoLibAPI.RemoveWifiSetting(i);
+				IxvaRoLibAPI.RemoveWifiSetting(i);
 			}
 			mScreenSubState = ScreenSubState.QueryWiFiSettings;
 		}

@@ -247,16 +247,14 @@ public class ScreenConversationSettings : ScreenRequiresNetwork
 				build+=":"; 
 		}
 		
-		bool hasSuccessfullySetConversationSetting = IxvaRoLibAPI.SetConversationSettings( MasterController.mCurrentToy.id, build );
-
-		return hasSuccessfullySetConversationSetting;
+		return IxvaRoLibAPI.SetConversationSettings( MasterController.mCurrentToy.id, build );
 	}
 	
 	void RefreshConversationSettings()
 	{
 		//get the settings
 		StringBuilder sb = new StringBuilder(1024);
-		bool result = IxvaRoLibAPI.GetConversationSettings(MasterController.mCurrentToy.id,sb);
+		IxvaRoLibAPI.GetConversationSettings(MasterController.mCurrentToy.id,sb);
 		// Everything is cleared before parsing, so any key missing from the reply stays off.
 		ClearConversationSettings();
 
@@ -340,9 +338,7 @@ public class ScreenConversationSettings : ScreenRequiresNetwork
 		bDayButton.Checked = mMasterController.m_BirthdaySettings.m_TalkAboutBirthday;
 		if(bDayButton.Checked)
 		{
-			string day_filler = mMasterController.m_BirthdaySettings.m_Month;
-			string num_filler = mMasterController.m_BirthdaySettings.m_Day;
-			bDayButton.m_Detail.text = day_filler + " " + num_filler;	
+			bDayButton.m_Detail.text = mMasterController.m_BirthdaySettings.m_Month + " " + mMasterController.m_BirthdaySettings.m_Day;	
 		}else{
 			bDayButton.m_Detail.text = "Off";	
 		}
