@@ -44,7 +44,7 @@ public class MasterController : MonoBehaviour
 	void Awake()
 	{
 		IxvaRoLibAPI.Initialize();
-		m_NetworkTestController = base.gameObject.AddComponent<NetworkTestController>();
+		m_NetworkTestController = gameObject.AddComponent<NetworkTestController>();
 		m_TargetPlatform = TargetPlatform.Android;
 	}
 
@@ -131,7 +131,7 @@ public class MasterController : MonoBehaviour
 			}
 		}
 
-		m_Animator = base.gameObject.GetComponent<Animator>();
+		m_Animator = gameObject.GetComponent<Animator>();
 		mNetworks = new List<WiFiNetwork>();
 		mWiFiSettings = new List<WiFiSetting>();
 		mToys = new List<Toy>();

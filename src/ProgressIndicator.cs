@@ -14,7 +14,7 @@ public class ProgressIndicator : MonoBehaviour
 	{
 		if(m_AutoPosition)
 		{
-			RectTransform rect = base.gameObject.GetComponent<RectTransform>();
+			RectTransform rect = gameObject.GetComponent<RectTransform>();
 			rect.anchoredPosition = new Vector2(0.0f, -160.0f);
 		}
 	}

@@ -39,11 +39,11 @@ public class ScreenBase : MonoBehaviour
 	protected virtual void Update()
 	{
 		float t = mMasterController.m_AnimationParameter;
-		RectTransform rect = base.gameObject.GetComponent<RectTransform>();
+		RectTransform rect = gameObject.GetComponent<RectTransform>();
 		rect.anchoredPosition = Vector2.Lerp(ScreenOffset(positionAtZero), ScreenOffset(positionAtOne), t);
 		if(t >= 1.0f && Position.Center != positionAtOne)
 		{
-			base.gameObject.SetActive(false);
+			gameObject.SetActive(false);
 		}
 	}
 

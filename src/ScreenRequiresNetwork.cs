@@ -8,9 +8,6 @@ public abstract class ScreenRequiresNetwork : ScreenBase {
 
 	private NetworkTestController mNetworkTestController;
 
-	protected ScreenRequiresNetwork() {
-	}
-
 	protected override void Awake() {
 		base.Awake ();
 	}
