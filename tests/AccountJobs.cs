@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 using State = MasterController.ScreenState;
 
-/// <summary>Jobs 1 to 9, 22 and 23: one test a job, driven by the player's commands.</summary>
+/// <summary>The account jobs (start, intro, welcome, privacy, creating an account, consent, sign-in, the menu and its pages) with the network overlay and button feedback: one test a job, driven by the player's commands.</summary>
 public class AccountJobs
 {
 	public const string Email = "pat@example.com";

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 using State = MasterController.ScreenState;
 
-/// <summary>Jobs 10 to 21: one test a job, driven by the player's commands.</summary>
+/// <summary>The doll jobs (managing dolls, their conversation settings and birthday, connecting a doll, its WiFi networks, the factory screen): one test a job, driven by the player's commands.</summary>
 public class DollJobs
 {
 	public const string DollNetwork = "Ralvovik_Q1W2E";
