@@ -18,11 +18,11 @@ public class ScreenCheckEmailAwaitConsent : ScreenRequiresNetwork
     private ScreenSubState mScreenSubState;
 
     //Timers.
-    private float m_Inverval;
+    private float m_Interval;
     private float m_ElapsedTime;
 
     /// <summary>
-    /// Written by the polling thread and read by Update; Update only checks it every m_Inverval
+    /// Written by the polling thread and read by Update; Update only checks it every m_Interval
     /// seconds.
     /// </summary>
     private bool m_CheckConsentVerified;
@@ -45,7 +45,7 @@ public class ScreenCheckEmailAwaitConsent : ScreenRequiresNetwork
     {
         base.Start();
         m_ElapsedTime = 0.0f;
-        m_Inverval = 0.5f;
+        m_Interval = 0.5f;
     }
 
     //-------------------
@@ -63,7 +63,7 @@ public class ScreenCheckEmailAwaitConsent : ScreenRequiresNetwork
                 m_ElapsedTime += Time.deltaTime;
                 // Checks at most once per 0.5 s. Polling runs on its own thread every 2 s, so a
                 // result is picked up within about 2.5 s.
-                if (m_ElapsedTime > m_Inverval)
+                if (m_ElapsedTime > m_Interval)
                 {
                     m_ElapsedTime = 0.0f;
                     if (m_CheckConsentVerified)

@@ -141,9 +141,9 @@ public class ScreenFactorySetDoll : ScreenBase
 			MasterController.mWiFiSettings.Clear();
 			
 			//mark all the toy "slots" as available.  This is connected to the view buttons.
-			for(var resetNumSlots = 0; resetNumSlots < MasterController.mMaxWiFiSettings; resetNumSlots++)
+			for(var slot = 0; slot < MasterController.mMaxWiFiSettings; slot++)
 			{
-				MasterController.mWiFiIdAvailable[resetNumSlots] = true;
+				MasterController.mWiFiIdAvailable[slot] = true;
 			}
 			
 			//check until success   
@@ -285,9 +285,9 @@ public class ScreenFactorySetDoll : ScreenBase
 		MasterController.mWiFiSettings.Clear();
 		
 		//mark all the toy "slots" as available.  This is connected to the view buttons.
-		for(var resetNumSlots = 0; resetNumSlots < MasterController.mMaxWiFiSettings; resetNumSlots++)
+		for(var slot = 0; slot < MasterController.mMaxWiFiSettings; slot++)
 		{
-			MasterController.mWiFiIdAvailable[resetNumSlots] = true;
+			MasterController.mWiFiIdAvailable[slot] = true;
 		}
 		
 		//check until success   
